@@ -1,0 +1,11 @@
+using System;
+
+namespace Fennec.Client.Exceptions 
+{
+    public class BufferOverflowException : Exception 
+    {
+        public BufferOverflowException() 
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Fennec.Client.Exceptions 
+{
+    public class DataStructException : Exception
+    {
+        public DataStructException(String msg) : base(msg)
+        {
+        }
+    }
+}
