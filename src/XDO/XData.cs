@@ -1,4 +1,5 @@
 using System;
+using Fennec.Client.Exceptions;
 
 namespace Fennec.Client.XDO
 {
@@ -53,7 +54,7 @@ namespace Fennec.Client.XDO
         /// <summary>
         /// Writes count of items to the dump.
         /// </summary>
-        protected void dump(DumpBuilder dump) {
+        internal void dump(DumpBuilder dump) {
             dump.Write(" Items: " + Count);
         }
 
@@ -73,6 +74,38 @@ namespace Fennec.Client.XDO
         /// Dumps object.
         /// </summary>
         internal abstract void Dump(DumpBuilder dump);
+
+        /// <summary>
+        /// Dumps an item of the container under its key (or index).
+        /// </summary>
+        internal static void DumpItem(DumpBuilder dump, string key, XData val) {
+            if (val is XValue) {
+                dump.Write(val.GetType().Name, "<"+key+">", ((XValue)val).GetStringValue());
+            }
+            else if (val is XArray) {
+                dump.Write(val.GetType().Name, "<"+key+">", "");
+                ((XArray)val).dump(dump);
+            }
+            else if (val is XContainer) {
+                dump.Write(val.GetType().Name, "<"+key+">", "");
+                DumpBuilder db = new DumpBuilder(dump);
+                db.Indent = dump.Indent + 4;
+                ((XContainer)val).Dump(db);
+            }
+        }
+
+        /// <summary>
+        /// Reads an item (its type code, then its body) from the buffer.
+        /// </summary>
+        internal static XData ReadItem(ByteBuffer buf) {
+            byte code = buf.Get();
+            XData obj = XContainer.Create(code);
+            if (obj == null) {
+                throw new DataStructException("Invalid data - unknown type code processed");
+            }
+            obj.Read(buf);
+            return obj;
+        }
 
         /// <summary>
         /// Factory method. Creates object by the type code. 

@@ -325,23 +325,9 @@ namespace Fennec.Client.XDO
         
         internal override  void Dump(DumpBuilder dump) 
         {
-            byte key;
-            XData val;
             foreach( var p in items)
             {
-                key = p.Key;
-                val = p.Value;
-                if (val is XValue)
-                {
-                    dump.Write(val.GetType().Name, "<"+key+">", ((XValue)val).GetStringValue());
-                } 
-                else if (val is XContainer)
-                {
-                    dump.Write(val.GetType().Name, "<"+key+">", "");
-                    DumpBuilder db = new DumpBuilder(dump);
-                    db.Indent = dump.Indent + 4;
-                    ((XContainer)val).Dump(db);
-                }
+                DumpItem(dump, p.Key.ToString(), p.Value);
             }
         }
         
@@ -433,14 +419,7 @@ namespace Fennec.Client.XDO
             for (int i = 0; i < size; i++) 
             {
                 byte key = buf.Get();
-                byte code = buf.Get();
-                XData obj = XContainer.Create(code);
-                if (obj == null)
-                {
-                    throw new DataStructException("Invalid data - unknown type code processed");
-                }
-                obj.Read(buf);
-                items[key] = obj;
+                items[key] = ReadItem(buf);
             }
         }
 
