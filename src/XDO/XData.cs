@@ -67,8 +67,11 @@ namespace Fennec.Client.XDO
         /// <summary>
         /// Creates string represenation of the object.
         /// </summary>
-        public abstract string GetDump();
-        
+        public string GetDump() {
+            DumpBuilder b = new DumpBuilder();
+            Dump(b);
+            return b.GetDump();
+        }
 
         /// <summary>
         /// Dumps object.

@@ -33,13 +33,6 @@ namespace Fennec.Client.XDO
         }
 
         //dump
-        public override String GetDump()
-        {
-            DumpBuilder b = new DumpBuilder();
-            Dump(b); 
-            return b.GetDump();
-        }
-        
         internal override void Dump(DumpBuilder dump) 
         {
             for (int i = 0; i < items.Count; i++)

@@ -316,13 +316,6 @@ namespace Fennec.Client.XDO
         }
 
         //dump
-        public override String GetDump()
-        {
-            DumpBuilder b = new DumpBuilder();
-            Dump(b); 
-            return b.GetDump();
-        }
-        
         internal override  void Dump(DumpBuilder dump) 
         {
             foreach( var p in items)
