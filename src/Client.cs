@@ -235,6 +235,9 @@ namespace Fennec.Client {
         /// Opens socket connection.
         /// </summary>
         private void ConnectSocket() {
+            if (this.socket != null) {
+                this.socket.Close();
+            }
             this.socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             this.socket.Connect(this.address, this.port);
             this.socket.Blocking = false;
@@ -384,6 +387,7 @@ namespace Fennec.Client {
             if (IsSocketConnected) {
                 this.socket.Disconnect(true);
             }
+            this.socket.Close();
 
             OnDisconnected(new ClientEventArgs(data));
 
@@ -597,6 +601,7 @@ namespace Fennec.Client {
                 catch (System.Net.Sockets.SocketException e) {
                     OnDebugMonitor(new DebugEventArgs(e.Message));
                     // do nothing, just wait and try again in the future
+                    return;
                 }
             }
 
@@ -660,6 +665,8 @@ namespace Fennec.Client {
                             int ret = socket.Receive(this.buffer.Array, this.buffer.Position, 1, SocketFlags.None, out error);
                             if (error == SocketError.Success || error == SocketError.WouldBlock) {
                                 if (ret == 0) {
+                                    if (error == SocketError.Success)
+                                        this.socket.Close(); // closed by the server
                                     if (this.buffer.HasBytes)
                                         return;
                                     this.buffer = null;
@@ -698,6 +705,8 @@ namespace Fennec.Client {
                         SocketError error;
                         int ret = socket.Receive(this.buffer.Array, this.buffer.Position, this.buffer.BytesRemain, SocketFlags.None, out error);
                         if (error == SocketError.Success) {
+                            if (ret == 0 && this.buffer.HasRemaining)
+                                this.socket.Close(); // closed by the server
                             this.buffer.Position += ret;
                             bytes_recieved += ret;
                         }

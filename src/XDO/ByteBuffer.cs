@@ -99,7 +99,9 @@ namespace Fennec.Client.XDO {
             if (position + INTEGER_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            int val = BitConverter.ToInt32(CorrectByteOrder(buffer, position, 4, BitConverter.IsLittleEndian), position);
+            byte[] bytes = new byte[4];
+            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 4);
+            int val = BitConverter.ToInt32(CorrectByteOrder(bytes, 0, 4, BitConverter.IsLittleEndian), 0);
             position += INTEGER_BYTES;
             return val;
         }
@@ -111,7 +113,9 @@ namespace Fennec.Client.XDO {
             if (position + SHORT_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            short val = BitConverter.ToInt16(CorrectByteOrder(buffer, position, 2, BitConverter.IsLittleEndian), position);
+            byte[] bytes = new byte[2];
+            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 2);
+            short val = BitConverter.ToInt16(CorrectByteOrder(bytes, 0, 2, BitConverter.IsLittleEndian), 0);
             position += SHORT_BYTES;
             return val;
         }
@@ -123,7 +127,9 @@ namespace Fennec.Client.XDO {
             if (position + LONG_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            long val = BitConverter.ToInt64(CorrectByteOrder(buffer, position, 8, BitConverter.IsLittleEndian), position);
+            byte[] bytes = new byte[8];
+            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 8);
+            long val = BitConverter.ToInt64(CorrectByteOrder(bytes, 0, 8, BitConverter.IsLittleEndian), 0);
             position += LONG_BYTES;
             return val;
         }
@@ -135,7 +141,9 @@ namespace Fennec.Client.XDO {
             if (position + FLOAT_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            float val = BitConverter.ToSingle(CorrectByteOrder(buffer, position, 4, BitConverter.IsLittleEndian), position);
+            byte[] bytes = new byte[4];
+            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 4);
+            float val = BitConverter.ToSingle(CorrectByteOrder(bytes, 0, 4, BitConverter.IsLittleEndian), 0);
             position += FLOAT_BYTES;
             return val;
         }
@@ -147,7 +155,9 @@ namespace Fennec.Client.XDO {
             if (position + DOUBLE_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            double val = BitConverter.ToDouble(CorrectByteOrder(buffer, position, 8, BitConverter.IsLittleEndian), position);
+            byte[] bytes = new byte[8];
+            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 8);
+            double val = BitConverter.ToDouble(CorrectByteOrder(bytes, 0, 8, BitConverter.IsLittleEndian), 0);
             position += DOUBLE_BYTES;
             return val;
         }

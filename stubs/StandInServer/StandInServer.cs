@@ -1,6 +1,6 @@
 // A stand-in for the server, which is not part of this project and can't be had here.
 // It answers the client's packs just far enough that every job of the client runs on
-// this machine: init, ping, and the requests `echo`, `kick` and `drop`; nothing more.
+// this machine: init, ping, and the requests `echo`, `kick`, `drop` and `close`; nothing more.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -155,6 +155,9 @@ namespace Fennec.Stubs {
                     return false;
                 case "drop":
                     Drop(socket);
+                    return false;
+                case "close":
+                    Close(socket, stream);
                     return false;
                 default:
                     Write(stream, Pack(XPack.TYPE_SYSTEM, new XByte(XPack.SYSTEM_CMD_ERROR), pack.UID, new XTable().AsShort(0, ErrorCodes.UNKNOWN_REQUEST.GetShortValue())));

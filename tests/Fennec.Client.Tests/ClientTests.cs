@@ -162,10 +162,23 @@ namespace Fennec.Client.Tests {
             Assert.Equal(token, reconnected);
             Assert.True(this.client.IsConnected);
 
+            reconnected = null;
+            this.client.SendRequest("close", null);
+            this.ProcessUntil(() => reconnected != null);
+            Assert.Equal(token, reconnected);
+
+            int port = this.server.Port;
             this.server.Stop();
             this.ProcessUntil(() => debug != null);
             Assert.NotEmpty(debug);
-            Assert.True(disconnected);
+            Assert.False(disconnected);
+            StandInServer again = new StandInServer(port, "lobby");
+            again.Start();
+            reconnected = null;
+            this.ProcessUntil(() => reconnected != null);
+            again.Stop();
+            Assert.True(this.client.IsConnected);
+            Assert.False(disconnected);
         }
     }
 }

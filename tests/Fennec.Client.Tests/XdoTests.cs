@@ -71,7 +71,9 @@ namespace Fennec.Client.Tests {
             Assert.Equal(new XLong(9), loaded.UID);
             Check(loaded.Data);
 
-            Check(XTable.FromBinary(Build().ToBinary()));
+            byte[] binary = Build().ToBinary();
+            Check(XTable.FromBinary(binary));
+            Check(XTable.FromBinary(binary));
         }
 
         [Fact]
