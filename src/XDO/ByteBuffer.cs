@@ -99,9 +99,7 @@ namespace Fennec.Client.XDO {
             if (position + INTEGER_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            byte[] bytes = new byte[4];
-            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 4);
-            int val = BitConverter.ToInt32(CorrectByteOrder(bytes, 0, 4, BitConverter.IsLittleEndian), 0);
+            int val = BitConverter.ToInt32(GetOrdered(4), 0);
             position += INTEGER_BYTES;
             return val;
         }
@@ -113,9 +111,7 @@ namespace Fennec.Client.XDO {
             if (position + SHORT_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            byte[] bytes = new byte[2];
-            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 2);
-            short val = BitConverter.ToInt16(CorrectByteOrder(bytes, 0, 2, BitConverter.IsLittleEndian), 0);
+            short val = BitConverter.ToInt16(GetOrdered(2), 0);
             position += SHORT_BYTES;
             return val;
         }
@@ -127,9 +123,7 @@ namespace Fennec.Client.XDO {
             if (position + LONG_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            byte[] bytes = new byte[8];
-            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 8);
-            long val = BitConverter.ToInt64(CorrectByteOrder(bytes, 0, 8, BitConverter.IsLittleEndian), 0);
+            long val = BitConverter.ToInt64(GetOrdered(8), 0);
             position += LONG_BYTES;
             return val;
         }
@@ -141,9 +135,7 @@ namespace Fennec.Client.XDO {
             if (position + FLOAT_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            byte[] bytes = new byte[4];
-            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 4);
-            float val = BitConverter.ToSingle(CorrectByteOrder(bytes, 0, 4, BitConverter.IsLittleEndian), 0);
+            float val = BitConverter.ToSingle(GetOrdered(4), 0);
             position += FLOAT_BYTES;
             return val;
         }
@@ -155,11 +147,18 @@ namespace Fennec.Client.XDO {
             if (position + DOUBLE_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            byte[] bytes = new byte[8];
-            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, 8);
-            double val = BitConverter.ToDouble(CorrectByteOrder(bytes, 0, 8, BitConverter.IsLittleEndian), 0);
+            double val = BitConverter.ToDouble(GetOrdered(8), 0);
             position += DOUBLE_BYTES;
             return val;
+        }
+
+        /// <summary>
+        /// Copies the next bytes (at the position) to a new array in the system's byte order.
+        /// </summary>
+        private byte[] GetOrdered(int size) {
+            byte[] bytes = new byte[size];
+            System.Buffer.BlockCopy(this.buffer, position, bytes, 0, size);
+            return CorrectByteOrder(bytes, 0, size, BitConverter.IsLittleEndian);
         }
 
         /// <summary>
