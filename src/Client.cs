@@ -35,13 +35,13 @@ namespace Fennec.Client {
         /// Client init command.
         /// INIT_CMD - 0x01
         /// </summary>
-        private static readonly XByte INIT_CMD = new XByte(1);
+        private static readonly XByte INIT_CMD = new XByte(XPack.SYSTEM_CMD_INIT);
 
         /// <summary>
         /// Client ping command.
         /// PING_CMD - 0x04
         /// </summary>
-        private static readonly XByte PING_CMD = new XByte(4);
+        private static readonly XByte PING_CMD = new XByte(XPack.SYSTEM_CMD_PING);
 
         /// <summary>
         /// Client firts connect handler. Calls only once.
@@ -507,7 +507,7 @@ namespace Fennec.Client {
                 return;
 
             XPack p = new XPack();
-            p.Type = 1; // system package
+            p.Type = XPack.TYPE_SYSTEM;
             p.Command = PING_CMD;
             p.Data = data;
             this.Send(p);
@@ -563,7 +563,7 @@ namespace Fennec.Client {
         /// <param name="data">Client connect data</param>
         private void Init(XTable data) {
             XPack p = new XPack();
-            p.Type = 1; // system package
+            p.Type = XPack.TYPE_SYSTEM;
             p.Command = INIT_CMD;
 
             p.Data = new XTable();
@@ -732,10 +732,10 @@ namespace Fennec.Client {
         /// </summary>
         private void Process(XPack pack) {
             switch (pack.Type) {
-                case 1: // system package
+                case XPack.TYPE_SYSTEM:
                     processSystem(pack);
                     break;
-                case 0: // response package
+                case XPack.TYPE_COMMON: // response package
                     processResponse(pack);
                     break;
             }
@@ -748,16 +748,16 @@ namespace Fennec.Client {
             XValue command = pack.Command;
             if (command is XByte) {
                 switch (((XByte)command).GetByteValue()) {
-                    case 1: // connected
+                    case XPack.SYSTEM_CMD_INIT: // connected
                         processConnected(pack);
                         break;
-                    case 2: // disconnect
+                    case XPack.SYSTEM_CMD_DISCONNECT:
                         processDisconnect(pack);
                         break;
-                    case 3: // error
+                    case XPack.SYSTEM_CMD_ERROR:
                         processError(pack);
                         break;
-                    case 4: // ping
+                    case XPack.SYSTEM_CMD_PING:
                         processPing(pack);
                         break;
                 }

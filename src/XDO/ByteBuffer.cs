@@ -99,7 +99,7 @@ namespace Fennec.Client.XDO {
             if (position + INTEGER_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            int val = BitConverter.ToInt32(GetOrdered(4), 0);
+            int val = BitConverter.ToInt32(GetOrdered(INTEGER_BYTES), 0);
             position += INTEGER_BYTES;
             return val;
         }
@@ -111,7 +111,7 @@ namespace Fennec.Client.XDO {
             if (position + SHORT_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            short val = BitConverter.ToInt16(GetOrdered(2), 0);
+            short val = BitConverter.ToInt16(GetOrdered(SHORT_BYTES), 0);
             position += SHORT_BYTES;
             return val;
         }
@@ -123,7 +123,7 @@ namespace Fennec.Client.XDO {
             if (position + LONG_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            long val = BitConverter.ToInt64(GetOrdered(8), 0);
+            long val = BitConverter.ToInt64(GetOrdered(LONG_BYTES), 0);
             position += LONG_BYTES;
             return val;
         }
@@ -135,7 +135,7 @@ namespace Fennec.Client.XDO {
             if (position + FLOAT_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            float val = BitConverter.ToSingle(GetOrdered(4), 0);
+            float val = BitConverter.ToSingle(GetOrdered(FLOAT_BYTES), 0);
             position += FLOAT_BYTES;
             return val;
         }
@@ -147,7 +147,7 @@ namespace Fennec.Client.XDO {
             if (position + DOUBLE_BYTES > capacity)
                 throw new BufferOverflowException();
 
-            double val = BitConverter.ToDouble(GetOrdered(8), 0);
+            double val = BitConverter.ToDouble(GetOrdered(DOUBLE_BYTES), 0);
             position += DOUBLE_BYTES;
             return val;
         }
