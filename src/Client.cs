@@ -598,7 +598,7 @@ namespace Fennec.Client {
                     ConnectSocket();
                     Init(null);
                 }
-                catch (System.Net.Sockets.SocketException e) {
+                catch (SocketException e) {
                     OnDebugMonitor(new DebugEventArgs(e.Message));
                     // do nothing, just wait and try again in the future
                     return;
@@ -771,9 +771,9 @@ namespace Fennec.Client {
         private void processConnected(XPack pack) {
             XTable data = null;
             if (pack.Data != null) {
-                sessiontoken = pack.Data.GetString((byte)0);
-                elastic = pack.Data.GetBoolean((byte)2);
-                data = pack.Data.GetTable((byte)3);
+                sessiontoken = pack.Data.GetString(0);
+                elastic = pack.Data.GetBoolean(2);
+                data = pack.Data.GetTable(3);
             }
             ClientEventArgs args = new ClientEventArgs(data != null ? data : new XTable());
             if (this.connectedhandler != null) {
@@ -798,9 +798,7 @@ namespace Fennec.Client {
         /// </summary>
         private void processError(XPack pack) {
             XValue uid = pack.UID;
-            XTable data = pack.Data;
-            XData code = data.Get(0);
-            XValue error = code is XValue ? (XValue)code : null;
+            XValue error = pack.Data.Get(0) as XValue;
             ErrorEventArgs e = new ErrorEventArgs(error);
             if (uid != null && responses.ContainsKey(uid)) {
                 ResponseInfo info = responses[uid];

@@ -1,5 +1,4 @@
 using Fennec.Client.Exceptions;
-using Fennec.Client.XDO;
 using System;
 using System.Collections.Generic;
 namespace Fennec.Client.XDO 
@@ -27,47 +26,47 @@ namespace Fennec.Client.XDO
         
         public void PutString(byte key, String value) 
         {
-            items[key] = (XData)new XString(value);
+            items[key] = new XString(value);
         }
         
         public void PutInt(byte key, int value) 
         {
-            items[key] = (XData)new XInteger(value);
+            items[key] = new XInteger(value);
         }
         
         public void PutLong(byte key, long value) 
         {
-            items[key] = (XData)new XLong(value);
+            items[key] = new XLong(value);
         }
         
         public void PutByte(byte key, byte value) 
         {
-            items[key] = (XData)new XByte(value);
+            items[key] = new XByte(value);
         }
         
         public void PutShort(byte key, short value) 
         {
-            items[key] = (XData)new XShort(value);
+            items[key] = new XShort(value);
         }
         
         public void PutFloat(byte key, float value) 
         {
-            items[key] = (XData)new XFloat(value);
+            items[key] = new XFloat(value);
         }
         
         public void PutDouble(byte key, double value) 
         {
-            items[key] = (XData)new XDouble(value);
+            items[key] = new XDouble(value);
         }
         
         public void PutBoolean(byte key, bool value) 
         {
-            items[key] = (XData)new XBoolean(value);
+            items[key] = new XBoolean(value);
         }
 
         public void PutDateTime(byte key, DateTime value) 
         {
-            items[key] = (XData)new XDateTime(value);
+            items[key] = new XDateTime(value);
         }
         
         public void PutDateTime(byte key, long value)
@@ -155,7 +154,7 @@ namespace Fennec.Client.XDO
         
         public byte GetByte(byte key)
         {
-            return GetByte(key, (byte)0);
+            return GetByte(key, 0);
         }
         
         public short GetShort(byte key, short defvalue)
@@ -167,7 +166,7 @@ namespace Fennec.Client.XDO
         
         public short GetShort(byte key)
         {
-            return GetShort(key, (short)0);
+            return GetShort(key, 0);
         }
         
         public float GetFloat(byte key, float defvalue)
@@ -397,11 +396,9 @@ namespace Fennec.Client.XDO
             buf.Put(TYPE_CODE);
             byte size = (byte)items.Count;
             buf.Put(size);
-            byte key;
             foreach( var p in items)
             {
-                key = p.Key;
-                buf.Put(key);
+                buf.Put(p.Key);
                 p.Value.Write(buf);
             }
         }
