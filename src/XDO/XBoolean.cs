@@ -2,7 +2,7 @@ using System;
 
 namespace Fennec.Client.XDO {
 	public class XBoolean : XValue {
-		private const int HMASK = 101058054;
+		private const int HMASK = 0x06060606;
 		internal const byte TYPE_CODE = 6;
 
 		private bool value;

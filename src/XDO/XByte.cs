@@ -2,7 +2,7 @@ using System;
 
 namespace Fennec.Client.XDO {
 	public class XByte : XValue {
-		private const int HMASK = 67372036;
+		private const int HMASK = 0x04040404;
 		internal const byte TYPE_CODE = 4;
 
 		private byte value;

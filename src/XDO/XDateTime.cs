@@ -2,7 +2,7 @@ using System;
 
 namespace Fennec.Client.XDO {
 	public class XDateTime : XValue {
-		private const int HMASK = 117901063;
+		private const int HMASK = 0x07070707;
 		internal const byte TYPE_CODE = 7;
 
 		private DateTime value;

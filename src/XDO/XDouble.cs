@@ -2,7 +2,7 @@ using System;
 
 namespace Fennec.Client.XDO {
 	public class XDouble : XValue {
-		private const int HMASK = 151587081;
+		private const int HMASK = 0x09090909;
 		internal const byte TYPE_CODE = 9;
 
 		private double value;

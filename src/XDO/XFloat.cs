@@ -2,7 +2,7 @@ using System;
 
 namespace Fennec.Client.XDO {
 	public class XFloat : XValue {
-		private const int HMASK = 134744072;
+		private const int HMASK = 0x08080808;
 		internal const byte TYPE_CODE = 8;
 
 		private float value;

@@ -2,7 +2,7 @@ using System;
 
 namespace Fennec.Client.XDO {
 	public class XInteger : XValue {
-		private const int HMASK = 33686018;
+		private const int HMASK = 0x02020202;
 		internal const byte TYPE_CODE = 2;
 
 		private int value;

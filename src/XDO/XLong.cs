@@ -2,7 +2,7 @@ using System;
 
 namespace Fennec.Client.XDO {
 	public class XLong : XValue {
-		private const int HMASK = 50529027;
+		private const int HMASK = 0x03030303;
 		internal const byte TYPE_CODE = 3;
 
 		private long value;

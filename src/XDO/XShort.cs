@@ -2,7 +2,7 @@ using System;
 
 namespace Fennec.Client.XDO {
 	public class XShort : XValue {
-		private const int HMASK = 84215045;
+		private const int HMASK = 0x05050505;
 		internal const byte TYPE_CODE = 5;
 
 		private short value;

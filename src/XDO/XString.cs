@@ -3,7 +3,7 @@ using System.Text;
 
 namespace Fennec.Client.XDO {
 	public class XString : XValue {
-		private const int HMASK = 16843009;
+		private const int HMASK = 0x01010101;
 		internal const byte TYPE_CODE = 1;
 
 		private string value;
